@@ -6,6 +6,11 @@ namespace cn.tormerio.Reader
 {
     public static class Utils
     {
+        static Utils()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public static byte[] StrToHexByte(string hexString)
         {
             // Spaces are stripped first, so the spaced output of ASCToHexStr can be fed back in,
