@@ -30,10 +30,10 @@ namespace cn.tormerio.Reader
         /// </summary>
         public static int HexStrToInt(string hexstr)
         {
-            Encoding ansiEncoding = Encoding.Unicode;
-            Encoding unicode = Encoding.GetEncoding(936);
+            Encoding unicode = Encoding.Unicode;
+            Encoding ansiEncoding = Encoding.GetEncoding(936);
             byte[] ansiBytes = StrToHexByte(hexstr);                                                                          // ANSI Bytes
-            byte[] unicodeBytes = Encoding.Convert(unicode, ansiEncoding, ansiBytes, 0, ansiBytes.Length);                 // Perform the conversion from one encoding to the other.
+            byte[] unicodeBytes = Encoding.Convert(ansiEncoding, unicode, ansiBytes, 0, ansiBytes.Length);                 // Perform the conversion from one encoding to the other.
             string res = Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length);
 
             // Throws when the decoded text is not a plain integer.
@@ -46,11 +46,11 @@ namespace cn.tormerio.Reader
         /// </summary>
         public static string HexStrToAsc(string hexstr)
         {
-            Encoding ansiEncoding = Encoding.Unicode;
-            Encoding unicode = Encoding.GetEncoding(936);
+            Encoding unicode = Encoding.Unicode;
+            Encoding ansiEncoding = Encoding.GetEncoding(936);
             byte[] ansiBytes = StrToHexByte(hexstr);                                                                  // ANSI Bytes
             byte[] unicodeBytes = Encoding.Convert(
-                unicode, ansiEncoding, ansiBytes, 0, ansiBytes.Length);                                            // Perform the conversion from one encoding to the other.
+                ansiEncoding, unicode, ansiBytes, 0, ansiBytes.Length);                                            // Perform the conversion from one encoding to the other.
             string res = Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length);
 
             return res;
