@@ -23,10 +23,10 @@ namespace IDCardReaderProxy
             connected = false;
         }
 
-        public int DoReadCert(int iPort, out string ServerContent, out string sex, out string nation, out string bornday, out string address, out string identityid,
+        public int DoReadCert(int iPort, out string name, out string sex, out string nation, out string bornday, out string address, out string identityid,
             out string depart, out string startdate, out string enddate, out string identitypic, out string identityfinger1, out string identityfinger2)
         {
-            ServerContent = sex = nation = bornday = address = identityid = depart = startdate = enddate = identitypic = identityfinger1 = identityfinger2 = "";
+            name = sex = nation = bornday = address = identityid = depart = startdate = enddate = identitypic = identityfinger1 = identityfinger2 = "";
             if (!connected)
                 return -1;
 
@@ -34,7 +34,7 @@ namespace IDCardReaderProxy
             if (r != 0)
                 return r;
 
-            ServerContent = Decode(text[0]);
+            name = Decode(text[0]);
             // The gender code is a number, which apiController puts in the JSON bare.
             sex = Utils.HexStrToInt(Utils.HexByteToStr(text[1], text[1].Length)).ToString();
             nation = Decode(text[2]);

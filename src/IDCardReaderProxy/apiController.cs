@@ -47,12 +47,12 @@ namespace IDCardReaderProxy
         public string readCert()
         {
             int iPort = 6;
-            string ServerContent, sex, nation, bornday, address, identityid, depart, startdate, enddate, identitypic, identityfinger1, identityfinger2;
-            ServerContent = sex = nation = bornday = address = identityid = depart = startdate = enddate = identitypic = identityfinger1 = identityfinger2 = "";
+            string name, sex, nation, bornday, address, identityid, depart, startdate, enddate, identitypic, identityfinger1, identityfinger2;
+            name = sex = nation = bornday = address = identityid = depart = startdate = enddate = identitypic = identityfinger1 = identityfinger2 = "";
             string ret1 = "{\"resultFlag\":-1,\"errorMsg\":\"设备未连接\",\"status\":1}";
             string ret2 = "{\"resultFlag\":-1,\"errorMsg\":\"识别不到身份证\"}";
 
-            int r = idreaderService.DoReadCert(iPort, out ServerContent, out sex, out nation, out bornday, out address, out identityid,
+            int r = idreaderService.DoReadCert(iPort, out name, out sex, out nation, out bornday, out address, out identityid,
                 out depart, out startdate, out enddate, out identitypic, out identityfinger1, out identityfinger2);
 
             TestEvent.OnEvent("readCert:" + iPort + ", ret:" + r);
@@ -61,7 +61,7 @@ namespace IDCardReaderProxy
             // Gender is inserted without quotes, so it must be a bare JSON value such as a digit.
             // The other values are inserted without escaping.
             string ret0 = "{\"resultFlag\":0,\"errorMsg\":\"\",\"resultContent\":{" +
-                "\"partyName\":\"" + ServerContent + "\"," +
+                "\"partyName\":\"" + name + "\"," +
                 "\"gender\":" + sex + "," +
                 "\"nation\":\"" + nation + "\"," +
                 "\"bornDay\":\"" + bornday + "\"," +
