@@ -140,7 +140,7 @@ namespace IDCardReaderProxy
         }
 
         [MException]
-        public void TestDoExceptin(string res)
+        public void TestDoException(string res)
         {
             idreaderService.DoException(res);
         }
